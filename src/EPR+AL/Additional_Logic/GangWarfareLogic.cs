@@ -1,0 +1,6 @@
+namespace EPR.AdditionalLogic
+{
+    class GangWarfareLogic
+    {
+    }
+}
