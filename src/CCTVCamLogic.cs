@@ -130,6 +130,7 @@ namespace EPR.AdditionalLogic
                                                         var blip = prop.AddBlip();
                                                         blip.Color = BlipColor.White;
                                                         blip.Sprite = BlipSprite.Dispatch;
+                                                        blip.Name = "CCTV";
                                                         blip.Rotation = (int)(prop.Rotation.X + prop.Rotation.Y + prop.Rotation.Z);
                                                         blip.Position = prop.Position;
                                                     }
@@ -148,6 +149,7 @@ namespace EPR.AdditionalLogic
                                                         }
                                                     }
                                                 }
+                                            }
 
                                                 if (Game.Player.Character.IsInRange(prop.Position, MaxDetectionRange))
                                                 {
@@ -407,7 +409,6 @@ namespace EPR.AdditionalLogic
                                                         prop.AttachedBlip.Color = BlipColor.White;
                                                     }
                                                 }
-                                            }
                                         }
                                         else
                                         {
@@ -471,6 +472,7 @@ namespace EPR.AdditionalLogic
                                         var blip = prop.AddBlip();
                                         blip.Color = BlipColor.White;
                                         blip.Sprite = BlipSprite.Dispatch;
+                                        blip.Name = "CCTV";
                                         blip.Rotation = (int)(prop.Rotation.X + prop.Rotation.Y + prop.Rotation.Z);
                                         blip.Position = prop.Position;
                                     }

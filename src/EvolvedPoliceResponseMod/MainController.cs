@@ -175,6 +175,7 @@ namespace EPR
                 coppatrolLogic.LockedPatrolCars = interactionMenu.PolicePatrolsLocked;
                 coppatrolLogic.SirenOTR = interactionMenu.PolicePatrolsSiren;                  
                 coppatrolLogic.SysEnabledDuringMissions = interactionMenu.SysEnabledDuringMissions;
+                coppatrolLogic.LastWantedLevel = mainLogic.LastWantedLevel;
                 if (!coppatrolLogic.AISys)
                 {
                     coppatrolLogic.MaxPatrollingCops = interactionMenu.MaxPolicePatrols;
@@ -191,6 +192,7 @@ namespace EPR
                 cctvlogic.CarStolen = interactionMenu.StolenVehicles;
                 cctvlogic.Notifications = interactionMenu.Notifications;
                 cctvlogic.SysEnabledDuringMissions = interactionMenu.SysEnabledDuringMissions;
+                cctvlogic.SysSusActions = interactionMenu.CCTVSusActions;
 
                 // Update Rooftop Sniper Logic
                 rooftopsniperlogic.SysEnabledDuringMissions = interactionMenu.SysEnabledDuringMissions;
