@@ -62,7 +62,7 @@ namespace LemonUI.Menus
 
     public class NativeSliderItem : NativeItem
     {
-        int maximum;
+        readonly int maximum;
         int value;
 
         public NativeSliderItem(string title, string description, int maximum, int value) : base(title, description)
@@ -81,23 +81,6 @@ namespace LemonUI.Menus
 
         // Raised every time Value is set.
         public event EventHandler ValueChanged;
-
-        public int Maximum
-        {
-            get => maximum;
-            set
-            {
-                if (value < 0)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(value), "The maximum can't be negative.");
-                }
-                maximum = value;
-                if (this.value > maximum)
-                {
-                    Value = maximum;
-                }
-            }
-        }
 
         public int Value
         {

@@ -12,7 +12,7 @@ namespace GTA
         // The HUD in cover (IS_ALTERNATE_HUD_ENABLED) and the stars that the HUD shows (SET_FAKE_WANTED_LEVEL).
         public static bool IsAlternateHudEnabled { get; set; }
         public static int FakeWantedLevel { get; internal set; }
-        public static int MaxWantedLevel { get; internal set; }
+        internal static int MaxWantedLevel;
 
         internal static Keys PressedKey;
 

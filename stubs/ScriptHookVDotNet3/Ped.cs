@@ -138,11 +138,11 @@ namespace GTA
     {
         internal bool InfiniteAmmo;
 
-        public Weapon Current { get; private set; } = new Weapon(WeaponHash.Unarmed, 0);
+        public Weapon Current { get; private set; } = new Weapon(WeaponHash.Unarmed);
 
         public Weapon Give(WeaponHash hash, int ammo, bool equipNow, bool isAmmoLoaded)
         {
-            Weapon weapon = new Weapon(hash, ammo);
+            Weapon weapon = new Weapon(hash);
             if (equipNow)
             {
                 Current = weapon;
@@ -153,14 +153,12 @@ namespace GTA
 
     public sealed class Weapon
     {
-        internal Weapon(WeaponHash hash, int ammo)
+        internal Weapon(WeaponHash hash)
         {
             Hash = hash;
-            Ammo = ammo;
         }
 
         public WeaponHash Hash { get; }
-        public int Ammo { get; }
 
         public static bool operator ==(Weapon weapon, WeaponHash hash) => weapon?.Hash == hash;
         public static bool operator !=(Weapon weapon, WeaponHash hash) => !(weapon == hash);

@@ -39,7 +39,5 @@ namespace GTA.Math
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
 
         public static Vector3 operator *(Vector3 v, float scale) => new Vector3(v.X * scale, v.Y * scale, v.Z * scale);
-
-        public override string ToString() => "X:" + X + " Y:" + Y + " Z:" + Z;
     }
 }
