@@ -460,6 +460,7 @@ namespace EPR.AdditionalLogic
                                                 }
                                             }
                                             PropsToRemove.Add(prop);
+                                            continue;
                                         }
                                     }
                                 }

@@ -288,8 +288,8 @@ namespace EPR.AdditionalLogic
                                         if (PatrollingCopCar?.AttachedBlip != null)
                                         {
                                             PatrollingCopCar?.AttachedBlip?.Delete();
-                                            VehiclesToUnpersist.Add(PatrollingCopCar);
                                         }
+                                        VehiclesToUnpersist.Add(PatrollingCopCar);
                                     }
                                     else
                                     {
