@@ -37,11 +37,7 @@ namespace EPR.Tests
                 host.Domain.PressKey(Keys.Back);
             }
 
-            Game.Player.WantedLevel = 4;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(300);
-            Game.Player.WantedLevel = 0;
-            cop.Task.ClearAll();
+            host.Chase(cop, 4, 300);
             host.Frames(300);
 
             Assert.DoesNotContain(Notification.Shown, m => m.Contains("Mod Crash Prevention") || m.Contains("Error Occurred"));

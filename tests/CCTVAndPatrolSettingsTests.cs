@@ -48,10 +48,7 @@ namespace EPR.Tests
             host.OpenMenu("Optional Configurations", "Police Patrols");
             host.Activate("Enable Police Patrols");
             Ped cop = World.CreatePed(PedHash.Cop01SMY, new Vector3(0f, 8f, 0f), 180f);
-            Game.Player.WantedLevel = stars;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(200);
-            Game.Player.WantedLevel = 0;
+            host.Chase(cop, stars);
             cop.Delete();
 
             host.Frames(300);

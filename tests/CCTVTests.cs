@@ -29,12 +29,9 @@ namespace EPR.Tests
             host.Frames(2);
             Assert.Equal("CCTV", camera.AttachedBlip.Name);
 
-            Game.Player.WantedLevel = 3;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(200);
-            Assert.True(host.Shown("Suspect ~w~has been identified"));
-            Game.Player.WantedLevel = 0;
+            host.Chase(cop, 3);
             cop.Delete();
+            Assert.True(host.Shown("Suspect ~w~has been identified"));
 
             host.Frames(detectionFrames - 10);
             Assert.Equal(0, Game.Player.WantedLevel);

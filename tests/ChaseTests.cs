@@ -16,7 +16,7 @@ namespace EPR.Tests
             Ped cop = null;
             Host host = new Host(scene: () => cop = Cop());
             EvasionTimeOneMinute(host);
-            Chase(host, cop, 3);
+            host.Chase(cop, 3, 180);
 
             host.Frames(1);
             Assert.True(Said("You are now On The Run!"));
@@ -37,7 +37,7 @@ namespace EPR.Tests
             Ped cop = null;
             Host host = new Host(scene: () => cop = Cop());
             EvasionTimeOneMinute(host);
-            Chase(host, cop, 3);
+            host.Chase(cop, 3, 180);
             cop.Heading = 0f;
 
             host.Frames(1);
@@ -59,7 +59,7 @@ namespace EPR.Tests
                 InCar("EPR 0006");
                 cop = Cop(copDistance);
             });
-            Chase(host, cop, 1);
+            host.Chase(cop, 1, 180);
 
             host.Frames(1);
 
@@ -191,15 +191,6 @@ namespace EPR.Tests
             Assert.False(Said("being Recognized"));
             Assert.False(host.OnScreen("Player Recognized"));
             Assert.False(host.OnScreen("Current Car Recognized"));
-        }
-
-        static void Chase(Host host, Ped cop, int stars)
-        {
-            Game.Player.WantedLevel = stars;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(180);
-            Game.Player.WantedLevel = 0;
-            cop.Task.ClearAll();
         }
 
         static void EvasionTimeOneMinute(Host host)

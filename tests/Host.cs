@@ -35,6 +35,16 @@ namespace EPR.Tests
 
         public bool OnScreen(string text) => Screen.Lines.Any(l => l.Contains(text));
 
+        // The game gives the stars while the cop fights the player, then the chase ends and the cop stops.
+        public void Chase(Ped cop, int stars, int frames = 200)
+        {
+            Game.Player.WantedLevel = stars;
+            cop.Task.FightAgainst(Game.Player.Character);
+            Frames(frames);
+            Game.Player.WantedLevel = 0;
+            cop.Task.ClearAll();
+        }
+
         // Opens the menu with F9 and goes down the named submenus with the keys.
         public void OpenMenu(params string[] submenus)
         {

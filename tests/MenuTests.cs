@@ -55,11 +55,7 @@ namespace EPR.Tests
             Assert.Equal("Main Configurations", GTA.UI.Screen.Lines[1]);
             Assert.True(host.OnScreen("Recognition System >"));
 
-            Game.Player.WantedLevel = 1;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(200);
-            Game.Player.WantedLevel = 0;
-            cop.Task.ClearAll();
+            host.Chase(cop, 1);
             host.Frames(2);
 
             Assert.True(host.Shown("Time Left: 00:04:00"));

@@ -22,10 +22,7 @@ namespace EPR.Tests
             }
             Game.IsMissionActive = mission;
 
-            Game.Player.WantedLevel = 3;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(200);
-            Game.Player.WantedLevel = 0;
+            host.Chase(cop, 3);
             cop.Delete();
             host.Frames(320);
             return host;

@@ -115,10 +115,7 @@ namespace EPR.Tests
         static void Chase(Host host)
         {
             Ped cop = World.CreatePed(PedHash.Cop01SMY, new Vector3(0f, 8f, 0f), 180f);
-            Game.Player.WantedLevel = 1;
-            cop.Task.FightAgainst(Game.Player.Character);
-            host.Frames(200);
-            Game.Player.WantedLevel = 0;
+            host.Chase(cop, 1);
             cop.Delete();
         }
 
