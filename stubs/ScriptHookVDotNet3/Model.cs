@@ -15,8 +15,6 @@ namespace GTA
 
         public int Hash { get; }
 
-        public static implicit operator Model(int hash) => new Model(hash);
-        public static implicit operator Model(string name) => new Model(name);
         public static implicit operator Model(PedHash hash) => new Model((int)hash);
         public static implicit operator Model(VehicleHash hash) => new Model((int)hash);
         public static implicit operator int(Model model) => model.Hash;

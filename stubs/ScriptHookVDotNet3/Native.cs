@@ -35,12 +35,9 @@ namespace GTA.Native
 
         public static implicit operator InputArgument(bool value) => new InputArgument(value);
         public static implicit operator InputArgument(int value) => new InputArgument(value);
-        public static implicit operator InputArgument(uint value) => new InputArgument((int)value);
         public static implicit operator InputArgument(float value) => new InputArgument(value);
-        public static implicit operator InputArgument(double value) => new InputArgument((float)value);
         public static implicit operator InputArgument(string value) => new InputArgument(value);
         public static implicit operator InputArgument(Entity value) => new InputArgument(value);
-        public static implicit operator InputArgument(Model value) => new InputArgument(value.Hash);
         public static implicit operator InputArgument(PedHash value) => new InputArgument((int)value);
         public static implicit operator InputArgument(VehicleHash value) => new InputArgument((int)value);
         public static implicit operator InputArgument(WeaponHash value) => new InputArgument((int)value);
