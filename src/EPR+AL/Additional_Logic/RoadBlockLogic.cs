@@ -161,25 +161,57 @@ namespace EPR.AdditionalLogic
             string zone = Function.Call<string>(Hash.GET_NAME_OF_ZONE, Game.Player.Character.Position.X, Game.Player.Character.Position.Y, Game.Player.Character.Position.Z);
             bool countryside = countrysidezones.Contains(zone);
             float heading = newrandom.Next(0, 360);
-            Vehicle firstcar = World.CreateVehicle(countryside ? VehicleHash.Sheriff : VehicleHash.Police, SpawnPos, heading);
+            Vehicle firstcar;
+            if (!countryside)
+            {
+                firstcar = World.CreateVehicle(VehicleHash.Police, SpawnPos, heading);
+            }
+            else
+            {
+                firstcar = World.CreateVehicle(VehicleHash.Sheriff, SpawnPos, heading);
+            }
             if (firstcar.IsOnScreen)
             {
                 firstcar.Delete();
                 return;
             }
-            // Second car nose to nose with the first, so both block the road
-            Vehicle secondcar = World.CreateVehicle(countryside ? VehicleHash.Sheriff2 : VehicleHash.Police2, World.GetNextPositionOnStreet(SpawnPos.Around(6f)), heading + 180f);
+            // Second car on the street about 6 m around the first, turned the other way
+            Vehicle secondcar;
+            if (!countryside)
+            {
+                secondcar = World.CreateVehicle(VehicleHash.Police2, World.GetNextPositionOnStreet(SpawnPos.Around(6f)), heading + 180f);
+            }
+            else
+            {
+                secondcar = World.CreateVehicle(VehicleHash.Sheriff2, World.GetNextPositionOnStreet(SpawnPos.Around(6f)), heading + 180f);
+            }
             HashSet<Entity> roadblock = new HashSet<Entity>() { firstcar, secondcar };
             foreach (Vehicle copcar in new Vehicle[] { firstcar, secondcar })
             {
                 Ped cop;
                 if (countryside)
                 {
-                    cop = World.CreatePed(newrandom.Next(1, 3) == 1 ? PedHash.Sheriff01SMY : PedHash.Sheriff01SFY, copcar.Position.Around(3f));
+                    int useless = newrandom.Next(1, 3);
+                    if (useless == 1)
+                    {
+                        cop = World.CreatePed(PedHash.Sheriff01SMY, copcar.Position.Around(3f));
+                    }
+                    else
+                    {
+                        cop = World.CreatePed(PedHash.Sheriff01SFY, copcar.Position.Around(3f));
+                    }
                 }
                 else
                 {
-                    cop = World.CreatePed(newrandom.Next(1, 3) == 1 ? PedHash.Cop01SMY : PedHash.Cop01SFY, copcar.Position.Around(3f));
+                    int useless = newrandom.Next(1, 3);
+                    if (useless == 1)
+                    {
+                        cop = World.CreatePed(PedHash.Cop01SMY, copcar.Position.Around(3f));
+                    }
+                    else
+                    {
+                        cop = World.CreatePed(PedHash.Cop01SFY, copcar.Position.Around(3f));
+                    }
                 }
                 Function.Call(Hash.SET_PED_AS_COP, cop.Handle, true);
                 cop.Weapons.Give(WeaponHash.Pistol, 9999, true, true);
