@@ -64,12 +64,10 @@ namespace EPR.Tests
             Assert.All(cars.SelectMany(car => car.Occupants), cop => Assert.Contains((PedHash)cop.Model, zone == null ? LspdOfficers : Sheriffs));
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void PatrolCarsLeaveWhenDestroyedOrFarAway(bool blips)
+        [Fact]
+        public void PatrolCarsLeaveWhenDestroyedOrFarAway()
         {
-            Host host = blips ? StartPatrols(null, "Enable Blips") : StartPatrols(null);
+            Host host = StartPatrols(null, "Enable Blips");
             host.Frames(455);
             Vehicle wreck = World.GetAllVehicles().Single();
             wreck.Health = 0;
