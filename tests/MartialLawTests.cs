@@ -78,16 +78,22 @@ namespace EPR.Tests
         }
 
         [Fact]
-        public void SoldiersAndCrusadersAreRemovedWhenMartialLawIsTurnedOff()
+        public void SoldiersAndTheirCrusadersAreRemovedWhenMartialLawIsTurnedOff()
         {
-            Host host = Start(PoliceCarOutOfView, maxSoldiers: 1);
+            Vehicle own = null;
+            Host host = Start(() =>
+            {
+                PoliceCarOutOfView();
+                own = World.CreateVehicle(VehicleHash.Crusader, new Vector3(0f, -40f, 0f));
+                Game.Player.Character.SetIntoVehicle(own, VehicleSeat.Driver);
+            }, maxSoldiers: 1);
             Assert.Single(Soldiers());
 
             host.Activate("Enable Martial Law");
             host.Frames(1);
 
             Assert.Empty(Soldiers());
-            Assert.Empty(World.GetAllVehicles());
+            Assert.Equal(new[] { own }, World.GetAllVehicles());
             Assert.False(PoliceSuppressed());
         }
     }

@@ -218,7 +218,7 @@ namespace EPR.AdditionalLogic {
                     Vehicle[] allvehicles = World.GetAllVehicles();
                     for (int i = 0; i < allvehicles.Length; ++i) {
                         if (allvehicles[i] != null) {
-                            if (allvehicles[i].Model == VehicleHash.Crusader) {
+                            if (allvehicles[i].Model == VehicleHash.Crusader && removelistmilitaryped.Contains(allvehicles[i].Driver)) {
                                 allvehicles[i].Delete();
                             }
                         }
@@ -236,7 +236,7 @@ namespace EPR.AdditionalLogic {
                     Vehicle[] allvehicles = World.GetAllVehicles();
                     for (int i = 0; i < allvehicles.Length; ++i) {
                         if (allvehicles[i] != null) {
-                            if (allvehicles[i].Model == VehicleHash.Crusader) {
+                            if (allvehicles[i].Model == VehicleHash.Crusader && allvehicles[i].IsPersistent) {
                                 allvehicles[i].Delete();
                             }
                         }
