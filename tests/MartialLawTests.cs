@@ -54,7 +54,11 @@ namespace EPR.Tests
         [Fact]
         public void PoliceModelsAreSuppressedAtMaxSoldiersAndReleasedUnderTheWantedMaximum()
         {
-            Host host = Start(PoliceCarOutOfView, maxSoldiers: 1);
+            Host host = Start(() =>
+            {
+                PoliceCarOutOfView();
+                PoliceCarOutOfView();
+            }, maxSoldiers: 1);
             Assert.Single(Soldiers());
             host.Frames(1);
             Assert.True(PoliceSuppressed());

@@ -341,7 +341,7 @@ namespace EPR.AdditionalLogic {
                         HashSet<Ped> removelistcopped = new HashSet<Ped>();
                         foreach (Ped uniquecopped in currentcoppeds) {
                             if (uniquecopped != null) {
-                                if (uniquecopped.IsAlive && !uniquecopped.IsOnScreen) {
+                                if (uniquecopped.IsAlive && !uniquecopped.IsOnScreen && (MaxMilitaryPresentWhenWanted > currentmilitarypeds.Count && Game.Player.WantedLevel > 0 || MaxMilitaryPresentWhenNotWanted > currentmilitarypeds.Count && Game.Player.WantedLevel == 0)) {
                                     if (uniquecopped.IsInVehicle() && uniquecopped.CurrentVehicle != null) {
                                         Ped createdped;
                                         if (uniquecopped.CurrentVehicle.Model != VehicleHash.Crusader && uniquecopped.CurrentVehicle.Model != VehicleHash.Barracks) {
