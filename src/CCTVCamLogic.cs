@@ -113,7 +113,7 @@ namespace EPR.AdditionalLogic
                             {
                                 if (CCTVProps.Contains(prop.Model))
                                 {
-                                    if (!Function.Call<bool>(Hash.IS_PROP_OFFSCREEN))
+                                    if (!Function.Call<bool>(Hash.IS_PROP_OFFSCREEN, prop))
                                     {
                                         if (!prop.HasBeenDamagedByAnyWeapon() && prop.IsAlive)
                                         {

@@ -21,7 +21,7 @@ namespace EPR.Tests
                 cop = World.CreatePed(PedHash.Cop01SMY, new Vector3(0f, 8f, 0f), 180f);
                 Vehicle copCar = World.CreateVehicle(VehicleHash.Police, new Vector3(20f, 0f, 0f));
                 World.CreatePed(PedHash.Sheriff01SMY, Vector3.Zero).SetIntoVehicle(copCar, VehicleSeat.Driver);
-                World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f));
+                World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f)).IsOnScreen = true;
             });
             host.OpenMenu("Optional Configurations");
             foreach (string[] system in new[]

@@ -60,7 +60,7 @@ namespace EPR.Tests
 
         static Host StartWithCamera()
         {
-            Host host = new Host(scene: () => World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f)));
+            Host host = new Host(scene: () => World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f)).IsOnScreen = true);
             host.OpenMenu("Optional Configurations", "CCTV Cameras");
             host.Activate("Enable CCTV System");
             return host;

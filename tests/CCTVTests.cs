@@ -23,6 +23,7 @@ namespace EPR.Tests
                 }
                 cop = World.CreatePed(PedHash.Cop01SMY, new Vector3(0f, 8f, 0f), 180f);
                 camera = World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f));
+                camera.IsOnScreen = true;
             });
             host.OpenMenu("Optional Configurations", "CCTV Cameras");
             host.Activate("Enable CCTV System");
@@ -42,14 +43,20 @@ namespace EPR.Tests
         }
 
         [Fact]
-        public void CameraBlipGoesWhenThePlayerIsFarAway()
+        public void CameraBlipGoesWhenThePlayerIsFarAwayAndOnlyCamerasOnScreenGetOne()
         {
-            Prop camera = null;
-            Host host = new Host(scene: () => camera = World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f)));
+            Prop camera = null, offScreen = null;
+            Host host = new Host(scene: () =>
+            {
+                camera = World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(5f, 5f, 3f));
+                camera.IsOnScreen = true;
+                offScreen = World.CreateProp(new Model("prop_cctv_cam_01a"), new Vector3(-5f, 5f, 3f));
+            });
             host.OpenMenu("Optional Configurations", "CCTV Cameras");
             host.Activate("Enable CCTV System");
             host.Frames(2);
             Assert.NotNull(camera.AttachedBlip);
+            Assert.Null(offScreen.AttachedBlip);
 
             Game.Player.Character.Position = new Vector3(300f, 0f, 0f);
             host.Frames(5);

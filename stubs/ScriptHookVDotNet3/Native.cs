@@ -88,7 +88,7 @@ namespace GTA.Native
                 case Hash.IS_ALTERNATE_HUD_ENABLED:
                     return Game.IsAlternateHudEnabled;
                 case Hash.IS_PROP_OFFSCREEN:
-                    return false;
+                    return !a[0].Entity<Prop>().IsOnScreen;
                 case Hash.SET_MAX_WANTED_LEVEL:
                     Game.MaxWantedLevel = a[0].Int;
                     Game.Player.WantedLevel = Game.Player.WantedLevel;
