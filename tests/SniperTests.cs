@@ -34,7 +34,7 @@ namespace EPR.Tests
             Ped[] snipers = Snipers();
             Assert.NotEmpty(snipers);
             Assert.Contains(snipers, s => s.Position.DistanceTo(Rooftop) < 1f);
-            Assert.All(snipers, s => Assert.True(s.Position.DistanceTo(Rooftop) <= 200f));
+            Assert.All(snipers, s => Assert.True(s.Position.DistanceTo(Rooftop) <= 100f));
             Assert.All(snipers, s => Assert.Equal("Sniper", s.AttachedBlip.Name));
         }
 

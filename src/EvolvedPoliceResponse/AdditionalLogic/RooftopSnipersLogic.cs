@@ -187,7 +187,7 @@ namespace EPR.AdditionalLogic
         internal void SpawnSniper()
         {
             Vector3 SpawnedLocation = SpawnLocs[newrandom.Next(SpawnLocs.Count)];
-            bool CanSpawnFinal = true;
+            bool CanSpawnFinal = Vector3.Distance(SpawnedLocation, Game.Player.Character.Position) <= SpawnRange;
 
             //Making sure there isn't a sniper already spawned nearby
             foreach (Ped p in SpawnedSnipers)
