@@ -14,7 +14,7 @@ static class Program
         Directory.CreateDirectory("scripts");
 
         // The player drives a car with a plate; an officer stands close ahead, facing the car.
-        Vehicle car = World.CreateVehicle(new Model("sultan"), new Vector3(0f, 0f, 0f));
+        Vehicle car = World.CreateVehicle(new Model("sultan"), Vector3.Zero);
         car.NumberPlate = "EPR 1234";
         Game.Player.Character.SetIntoVehicle(car, VehicleSeat.Driver);
         Ped cop = World.CreatePed(PedHash.Cop01SMY, new Vector3(0f, 8f, 0f), 180f);

@@ -1,4 +1,4 @@
-// Stand-in for ScriptHookVDotNet v3 (GTA V): the enums the mod names, with the game's values (see shared/gta-values.md).
+// Stand-in for ScriptHookVDotNet v3 (GTA V): the enums the mod names, with the game's values.
 namespace GTA
 {
     public enum WeaponHash : uint
