@@ -61,17 +61,17 @@ namespace EPR.AdditionalLogic {
            PedHash.Sheriff01SFY,
            PedHash.Sheriff01SMY,
            PedHash.Swat01SMY,
-           unchecked((PedHash)(-306416314)),
-           (PedHash)653289389,
-           (PedHash)1558115333,
-           (PedHash)2072724299,
+           PedHash.FibOffice01SMM,
+           PedHash.FibOffice02SMM,
+           PedHash.FibSec01,
+           PedHash.FibSec01SMM,
            (PedHash)988062523,
         };
         /// <summary>
         /// Military models available for existance.
         /// </summary>
         internal List<PedHash> MilitaryPedHash = new List<PedHash>() {
-           (PedHash)1925237458,
+           PedHash.Marine03SMY,
         };
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace EPR.AdditionalLogic {
             createdped.IsExplosionProof = false;
             createdped.VehicleDrivingFlags = VehicleDrivingFlags.StopAtTrafficLights;
             Function.Call(Hash.SET_PED_AS_COP, createdped.Handle, true);
-            createdped.Weapons.Give(unchecked((WeaponHash)(-774507221)), 9999, true, true);
+            createdped.Weapons.Give(WeaponHash.ServiceCarbine, 9999, true, true);
             if (DebugBlips) {
                 Blip createdblip = createdped.AddBlip();
                 createdblip.Scale = 0.5f;
