@@ -36,22 +36,22 @@ namespace EPR.AdditionalLogic
 
         private readonly HashSet<int> CCTVProps = new HashSet<int>
         {
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "hei_prop_bank_cctv_01"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "hei_prop_bank_cctv_02"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_01a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_02a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_01b"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_05a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_04c"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_06a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_04"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_02"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_01a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_03a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_04a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_07a"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "prop_cs_cctv"),
-        (int)Function.Call<int>(Hash.GET_HASH_KEY, "p_cctv_s")
+        Function.Call<int>(Hash.GET_HASH_KEY, "hei_prop_bank_cctv_01"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "hei_prop_bank_cctv_02"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_01a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_02a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_01b"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_05a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_04c"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_06a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_04"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_02"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_pole_01a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_03a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_04a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cctv_cam_07a"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "prop_cs_cctv"),
+        Function.Call<int>(Hash.GET_HASH_KEY, "p_cctv_s")
         };
 
         private HashSet<Prop> CurrentInRangeCCTV = new HashSet<Prop>();
