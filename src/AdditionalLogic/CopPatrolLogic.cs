@@ -421,12 +421,12 @@ namespace EPR.AdditionalLogic
                 bool isenforcement = false;
                 if (!countrysidezones.Contains(zone))
                 {
-                    int useless = newrandom.Next(1, 4);
-                    if (useless == 1)
+                    int modelchoice = newrandom.Next(1, 4);
+                    if (modelchoice == 1)
                     {
                         copcar = World.CreateVehicle(VehicleHash.Police, SpawnPos);
                     }
-                    else if (useless == 2)
+                    else if (modelchoice == 2)
                     {
                         copcar = World.CreateVehicle(VehicleHash.Police2, SpawnPos);
                     }
@@ -440,13 +440,13 @@ namespace EPR.AdditionalLogic
                 {
                     if (OnTheRun)
                     {
-                        int useless = newrandom.Next(1, 4);
-                        if (useless == 1)
+                        int modelchoice = newrandom.Next(1, 4);
+                        if (modelchoice == 1)
                         {
                             copcar = World.CreateVehicle(VehicleHash.Sheriff, SpawnPos);
                             isenforcement = true;
                         }
-                        else if (useless == 2)
+                        else if (modelchoice == 2)
                         {
                             copcar = World.CreateVehicle(VehicleHash.Sheriff2, SpawnPos);
                             isenforcement = true;
@@ -459,8 +459,8 @@ namespace EPR.AdditionalLogic
                     }
                     else
                     {
-                        int useless = newrandom.Next(1, 3);
-                        if (useless == 1)
+                        int modelchoice = newrandom.Next(1, 3);
+                        if (modelchoice == 1)
                         {
                             copcar = World.CreateVehicle(VehicleHash.Sheriff, SpawnPos);
                             isenforcement = true;
@@ -501,8 +501,8 @@ namespace EPR.AdditionalLogic
                         Ped firstcop;
                         if (!countrysidezones.Contains(zone))
                         {
-                            int useless2 = newrandom.Next(1, 3);
-                            if (useless2 == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 firstcop = World.CreatePed(PedHash.Cop01SMY, SpawnPos);
                             }
@@ -513,8 +513,8 @@ namespace EPR.AdditionalLogic
                         }
                         else
                         {
-                            int useless2 = newrandom.Next(1, 3);
-                            if (useless2 == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 firstcop = World.CreatePed(PedHash.Sheriff01SMY, SpawnPos);
                             }
@@ -526,8 +526,8 @@ namespace EPR.AdditionalLogic
                         Ped secondcop;
                         if (!countrysidezones.Contains(zone))
                         {
-                            int useless = newrandom.Next(1, 3);
-                            if (useless == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 secondcop = World.CreatePed(PedHash.Cop01SMY, SpawnPos);
                             }
@@ -538,8 +538,8 @@ namespace EPR.AdditionalLogic
                         }
                         else
                         {
-                            int useless = newrandom.Next(1, 3);
-                            if (useless == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 secondcop = World.CreatePed(PedHash.Sheriff01SMY, SpawnPos);
                             }
@@ -603,8 +603,8 @@ namespace EPR.AdditionalLogic
                         Ped firstcop;
                         if (!countrysidezones.Contains(zone))
                         {
-                            int useless = newrandom.Next(1, 3);
-                            if (useless == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 firstcop = World.CreatePed(PedHash.Cop01SMY, SpawnPos);
                             }
@@ -615,8 +615,8 @@ namespace EPR.AdditionalLogic
                         }
                         else
                         {
-                            int useless = newrandom.Next(1, 3);
-                            if (useless == 1)
+                            int modelchoice = newrandom.Next(1, 3);
+                            if (modelchoice == 1)
                             {
                                 firstcop = World.CreatePed(PedHash.Sheriff01SMY, SpawnPos);
                             }

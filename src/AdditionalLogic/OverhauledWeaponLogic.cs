@@ -122,27 +122,27 @@ namespace EPR.AdditionalLogic
 
             }
 
-            HashSet<Ped> x = new HashSet<Ped>();
+            HashSet<Ped> removelistcoppeds = new HashSet<Ped>();
             foreach (Ped p in currentcoppeds)
             {
                 if (p != null)
                 {
                     if (p.IsAlive == false)
                     {
-                        x.Add(p);
+                        removelistcoppeds.Add(p);
                     }
 
                     if (CopPedHash.Contains((PedHash)p.Model) == false)
                     {
-                        x.Add(p);
+                        removelistcoppeds.Add(p);
                     }
                 }
                 else
                 {
-                    x.Add(p);
+                    removelistcoppeds.Add(p);
                 }
             }
-            foreach (Ped p in x)
+            foreach (Ped p in removelistcoppeds)
             {
                 currentcoppeds.Remove(p);
             }

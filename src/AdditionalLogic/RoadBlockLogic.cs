@@ -191,8 +191,8 @@ namespace EPR.AdditionalLogic
                 Ped cop;
                 if (countryside)
                 {
-                    int useless = newrandom.Next(1, 3);
-                    if (useless == 1)
+                    int modelchoice = newrandom.Next(1, 3);
+                    if (modelchoice == 1)
                     {
                         cop = World.CreatePed(PedHash.Sheriff01SMY, copcar.Position.Around(3f));
                     }
@@ -203,8 +203,8 @@ namespace EPR.AdditionalLogic
                 }
                 else
                 {
-                    int useless = newrandom.Next(1, 3);
-                    if (useless == 1)
+                    int modelchoice = newrandom.Next(1, 3);
+                    if (modelchoice == 1)
                     {
                         cop = World.CreatePed(PedHash.Cop01SMY, copcar.Position.Around(3f));
                     }
