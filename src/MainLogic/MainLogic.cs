@@ -620,9 +620,9 @@ namespace EPR.MainLogic
                                                     HasWantedValue[key] = true;
                                                     WantedValue[Occupantz] = WantedValue[Occupantz] + (WantedValueAddition * LastWantedLevel);
                                                     // Gen Timer Out
-                                                    double minutes = WantedValue[Occupantz];
-                                                    double TotalHours = Math.Round((minutes / 3600), 1);
-                                                    string txtspan = GenTimeSpanFromMinutes(TotalHours);
+                                                    double ticks = WantedValue[Occupantz];
+                                                    double TotalMinutes = Math.Round((ticks / 3600), 1);
+                                                    string txtspan = GenTimeSpanFromMinutes(TotalMinutes);
                                                     // If player was recognized or has recognized car notfiy on the run.
                                                     foreach (KeyValuePair<Ped, bool> pedkeyx in PlayerPedRecognized.ToList())
                                                     {

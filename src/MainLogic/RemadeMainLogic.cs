@@ -152,10 +152,10 @@ namespace EPR.MainLogic
                                     {
                                         HasWantedValue[Game.Player.Character] = true;
                                         WantedValue[Game.Player.Character] += WantedValueAddition * LastWantedLevel;
-                                        double minutes = WantedValue[Game.Player.Character];
-                                        double hours = Math.Round(minutes / 3600.0f, 1);
+                                        double ticks = WantedValue[Game.Player.Character];
+                                        double minutes = Math.Round(ticks / 3600.0f, 1);
 
-                                        string time = GenTimeSpanFromMinutes(hours);
+                                        string time = GenTimeSpanFromMinutes(minutes);
 
                                         if (PlayerPedRecognized[Game.Player.Character])
                                         {
