@@ -36,6 +36,10 @@ namespace EPR.Tests
             Assert.Contains(snipers, s => s.Position.DistanceTo(Rooftop) < 1f);
             Assert.All(snipers, s => Assert.True(s.Position.DistanceTo(Rooftop) <= 100f));
             Assert.All(snipers, s => Assert.Equal("Sniper", s.AttachedBlip.Name));
+
+            snipers[0].Task.ClearAll();
+            host.Frames(1);
+            Assert.True(snipers[0].IsInCombatAgainst(Game.Player.Character));
         }
 
         [Fact]
@@ -62,6 +66,7 @@ namespace EPR.Tests
             host.Frames(200);
             Ped[] snipers = Snipers();
             Assert.NotEmpty(snipers);
+            Assert.All(snipers, s => Assert.True(s.IsInCombatAgainst(Game.Player.Character)));
 
             if (dies)
             {

@@ -125,7 +125,7 @@ namespace EPR.AdditionalLogic
                                     {
                                         if (Game.Player.WantedLevel > 0)
                                         {
-                                            p.IsInCombatAgainst(Game.Player.Character);
+                                            p.Task.FightAgainst(Game.Player.Character);
                                         }
                                         else
                                         {
@@ -239,7 +239,7 @@ namespace EPR.AdditionalLogic
 
                 if (Game.Player.WantedLevel > 0)
                 {
-                    TempSpawnedPed.IsInCombatAgainst(Game.Player.Character);
+                    TempSpawnedPed.Task.FightAgainst(Game.Player.Character);
                 }
 
                 TempSpawnedPed.Task.GuardCurrentPosition(); 
