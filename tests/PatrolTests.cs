@@ -70,11 +70,13 @@ namespace EPR.Tests
             Host host = StartPatrols(null, "Enable Blips");
             host.Frames(455);
             Vehicle wreck = World.GetAllVehicles().Single();
+            Ped[] crew = wreck.Occupants;
             wreck.Health = 0;
             host.Frames(450);
 
             Assert.Null(wreck.AttachedBlip);
             Assert.False(wreck.IsPersistent);
+            Assert.All(crew, cop => Assert.False(cop.IsPersistent));
             Vehicle car = World.GetAllVehicles().Single(v => v != wreck);
             Ped[] cops = car.Occupants;
 

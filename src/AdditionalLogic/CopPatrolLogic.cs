@@ -290,6 +290,10 @@ namespace EPR.AdditionalLogic
                                             PatrollingCopCar?.AttachedBlip?.Delete();
                                         }
                                         VehiclesToUnpersist.Add(PatrollingCopCar);
+                                        foreach (Ped copped in copcarsandcops.Value)
+                                        {
+                                            copped.IsPersistent = false;
+                                        }
                                     }
                                     else
                                     {
