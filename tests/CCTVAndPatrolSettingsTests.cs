@@ -26,6 +26,21 @@ namespace EPR.Tests
         }
 
         [Fact]
+        public void AimingFromCoverInACamerasViewIsNotSuspicious()
+        {
+            Host host = StartWithCamera();
+            Game.Player.Character.IsInCover = true;
+            Game.Player.Character.IsAiming = true;
+            host.Frames(2);
+            Assert.Equal(0, Game.Player.WantedLevel);
+
+            Game.Player.Character.IsInCover = false;
+            host.Frames(2);
+
+            Assert.Equal(1, Game.Player.WantedLevel);
+        }
+
+        [Fact]
         public void TheCamerasBlipIsRemovedWhenThePlayerBecomesWanted()
         {
             Host host = StartWithCamera();

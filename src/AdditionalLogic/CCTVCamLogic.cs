@@ -191,7 +191,7 @@ namespace EPR.AdditionalLogic
                                                                     {
                                                                         if (SysSusActions)
                                                                         {
-                                                                            if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                            if (Game.Player.Character.IsInCover) // If In Cover
                                                                             {
                                                                                 if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                                 {
@@ -237,7 +237,7 @@ namespace EPR.AdditionalLogic
                                                                     {
                                                                         if (SysSusActions)
                                                                         {
-                                                                            if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                            if (Game.Player.Character.IsInCover) // If In Cover
                                                                             {
                                                                                 if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                                 {
@@ -278,7 +278,7 @@ namespace EPR.AdditionalLogic
                                                                         {
                                                                             if (SysSusActions)
                                                                             {
-                                                                                if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                                if (Game.Player.Character.IsInCover) // If In Cover
                                                                                 {
                                                                                     if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                                     {
@@ -304,7 +304,7 @@ namespace EPR.AdditionalLogic
                                                                 {
                                                                     if (SysSusActions)
                                                                     {
-                                                                        if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                        if (Game.Player.Character.IsInCover) // If In Cover
                                                                         {
                                                                             if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                             {
@@ -344,7 +344,7 @@ namespace EPR.AdditionalLogic
                                                                 {
                                                                     if (SysSusActions)
                                                                     {
-                                                                        if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                        if (Game.Player.Character.IsInCover) // If In Cover
                                                                         {
                                                                             if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                             {
@@ -368,7 +368,7 @@ namespace EPR.AdditionalLogic
                                                         {
                                                             if (SysSusActions)
                                                             {
-                                                                if (Function.Call<bool>(Hash.IS_ALTERNATE_HUD_ENABLED)) // If In Cover
+                                                                if (Game.Player.Character.IsInCover) // If In Cover
                                                                 {
                                                                     if (Game.Player.Character.IsTryingToEnterALockedVehicle || Game.Player.Character.IsShooting || Game.Player.Character.IsPerformingStealthKill || Game.Player.Character.IsInPoliceVehicle || Game.Player.Character.IsJacking)
                                                                     {

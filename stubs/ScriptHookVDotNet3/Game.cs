@@ -9,8 +9,7 @@ namespace GTA
         public static bool IsMissionActive { get; set; }
         public static bool IsPaused { get; set; }
         public static bool IsLoading { get; set; }
-        // The HUD in cover (IS_ALTERNATE_HUD_ENABLED) and the stars that the HUD shows (SET_FAKE_WANTED_LEVEL).
-        public static bool IsAlternateHudEnabled { get; set; }
+        // The stars that the HUD shows (SET_FAKE_WANTED_LEVEL).
         public static int FakeWantedLevel { get; internal set; }
         internal static int MaxWantedLevel;
 
@@ -20,7 +19,7 @@ namespace GTA
 
         internal static void Reset()
         {
-            IsMissionActive = IsPaused = IsLoading = IsAlternateHudEnabled = false;
+            IsMissionActive = IsPaused = IsLoading = false;
             FakeWantedLevel = 0;
             MaxWantedLevel = 5;
             PressedKey = Keys.None;

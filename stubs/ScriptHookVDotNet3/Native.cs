@@ -20,7 +20,6 @@ namespace GTA.Native
         SET_PED_MODEL_IS_SUPPRESSED = 0xE163A4BCE4DE6F11,
         SET_VEHICLE_MODEL_IS_SUPPRESSED = 0x0FC2D89AC25A5814,
         TASK_START_SCENARIO_IN_PLACE = 0x142A02425FF02BD9,
-        IS_ALTERNATE_HUD_ENABLED = 0x1,
         IS_PROP_OFFSCREEN = 0x2,
     }
 
@@ -85,8 +84,6 @@ namespace GTA.Native
                     return 0; // no wanted points are kept: every level starts at its threshold
                 case Hash.IS_PLAYER_BEING_ARRESTED:
                     return Game.Player.IsBeingArrested;
-                case Hash.IS_ALTERNATE_HUD_ENABLED:
-                    return Game.IsAlternateHudEnabled;
                 case Hash.IS_PROP_OFFSCREEN:
                     return !a[0].Entity<Prop>().IsOnScreen;
                 case Hash.SET_MAX_WANTED_LEVEL:

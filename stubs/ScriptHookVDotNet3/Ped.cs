@@ -33,6 +33,7 @@ namespace GTA
 
         public bool IsShooting { get; set; }
         public bool IsAiming { get; set; }
+        public bool IsInCover { get; set; }
         public bool IsJacking { get; set; }
         public bool IsBeingJacked { get; set; }
         public bool IsInMeleeCombat { get; set; }
