@@ -292,6 +292,7 @@ namespace EPR.MainLogic
                     if (blip == null) continue;
                     blip.Delete();
                 }
+                currentblips.Clear();
                 currentpeds.Clear();
                 // Wanted In Past
                 foreach (KeyValuePair<Ped, bool> pedkey in WantedInThePast.ToList())
@@ -960,6 +961,7 @@ namespace EPR.MainLogic
                                             blip.Delete();
                                         }
                                     }
+                                    currentblips.Clear();
                                     currentpeds.Clear();
                                 }
                                 // End of Police Recog Checkers

@@ -783,6 +783,7 @@ namespace EPR.MainLogic
                             blip.Delete();
                         }
                     }
+                    currentblips.Clear();
                     if (BeingRecognizedMeter > 0)
                     {
                         BeingRecognizedMeter -= 5;
