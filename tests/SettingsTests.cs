@@ -26,6 +26,10 @@ namespace EPR.Tests
             first.OpenMenu("Optional Configurations", "Police Patrols");
             first.Activate("Enable Police Patrols");
             first.Press("Maximum Patrols", Keys.Left);
+            first.Domain.PressKey(Keys.Back);
+            first.Activate("Overhauled Weapons >");
+            first.Activate("LS Cops >");
+            first.Press("1 Star Wanted", Keys.Right);
 
             Host second = new Host(folder: first.Folder);
             second.OpenMenu("Optional Configurations", "Police Patrols");

@@ -1905,7 +1905,7 @@ namespace EPR.MainLogic
             OW4StarOtherWeapon = HashWeapons.FirstOrDefault(x => x.Value == ow4starotherweapons.SelectedItem).Key;
             OW5StarOtherWeapon = HashWeapons.FirstOrDefault(x => x.Value == ow5starotherweapons.SelectedItem).Key;
 
-            if (SettingsLoaded == true)
+            if (SettingsLoaded == true && AutoSaveSettings == true)
             {
                 SaveSettings(sender, EventArgs.Empty);
             }
