@@ -64,7 +64,7 @@ namespace EPR.Tests
         }
 
         [Fact]
-        public void ASavedValueOverItsSliderMaximumStopsTheLoadAndLeavesTheRestAtDefaults()
+        public void ASavedValueOverItsSliderMaximumStopsTheLoadLeavesTheRestAtDefaultsAndKeepsTheFile()
         {
             Host host = new Host(scene: () => File.WriteAllText("scripts\\EvolvedPoliceResponseSettings.ini",
                 "[MainConfig]\nSysEnabledDuringMissions=True\nRecognitionMeter=6000\nEvasionTimeAddition=14400\n[OptionalConfig]\nPolicePatrols=True\n"));
@@ -76,6 +76,8 @@ namespace EPR.Tests
             host.Activate("Recognition System >");
             Assert.Equal("Recognition Meter <5/10>", host.Item("Recognition Meter"));
             Assert.Equal("Evasion Time <3/10>", host.Item("Evasion Time"));
+            host.Press("Recognition Meter", Keys.Left);
+            Assert.Contains("PolicePatrols=True", File.ReadAllText(host.SettingsFile));
             host.Frames(450);
             Assert.Empty(MenuTests.PatrolCars());
         }

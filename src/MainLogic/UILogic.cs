@@ -1242,6 +1242,7 @@ namespace EPR.MainLogic
                 Notification.Show(ex.StackTrace.ToString(), false);
                 Notification.Show("~y~Error Occurred, Please report this to DraviTra, the developer of the mod!", false);
                 Notification.Show("Exception happened in UILogic Loading, using default settings.", false);
+                return;
             }
 
             SettingsLoaded = true;
