@@ -69,7 +69,7 @@ namespace EPR.AdditionalLogic
             try
             {
                  List<Ped> ToRemove = new List<Ped>();
-                if (SysEnabled == true)
+                if (SysEnabled == true && SysFailSafe == false)
                 {
                     if (!Game.IsMissionActive || SysEnabledDuringMissions == true)
                     {
